@@ -1,0 +1,10 @@
+using Scellecs.Morpeh;
+using Unity.Cinemachine;
+
+namespace Features.Cinemachine
+{
+    public struct CinemachineComponent : IComponent
+    {
+        public CinemachineCamera Camera;
+    }
+}

@@ -1,0 +1,10 @@
+using Scellecs.Morpeh;
+using UnityEngine;
+
+namespace Features.Input.Components
+{
+    public struct InputLookComponent : IComponent
+    {
+        public Vector2 LookVector;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Features.Raycast.Data
+{
+    public enum ButtonTypes
+    {
+        Start,
+        Exit,
+        Continue,
+        End,
+        Meme
+    }
+}

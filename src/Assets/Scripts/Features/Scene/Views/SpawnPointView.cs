@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Features.Scene.Views
+{
+    public class SpawnPointView : MonoBehaviour
+    {
+        public string Id;
+    }
+}

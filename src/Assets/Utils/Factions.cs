@@ -1,0 +1,9 @@
+namespace Utils
+{
+    public enum EntityFaction
+    {
+        Neutral,
+        Player,
+        Enemy
+    }
+}

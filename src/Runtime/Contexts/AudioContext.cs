@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Contexts
+{
+    public class AudioContext : MonoBehaviour
+    {
+        public List<AudioSource> sources;
+        public AudioSource backgroundSource;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Features.Camera.Views
+{
+    public class CameraTargetView : MonoBehaviour { }
+}

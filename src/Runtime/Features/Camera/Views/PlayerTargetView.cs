@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Features.Camera.Views
+{
+    public class PlayerTargetView : MonoBehaviour
+    {
+        
+    }
+}

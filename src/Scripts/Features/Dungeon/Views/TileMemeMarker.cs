@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Features.Dungeon.Views
+{
+    public class TileMemeMarker : MonoBehaviour
+    {
+    }
+}
