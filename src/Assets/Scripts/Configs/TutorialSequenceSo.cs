@@ -15,16 +15,6 @@ namespace Configs
     public TransitionType completeTransition = TransitionType.Fade;
   }
 
-  // Условие перехода
-  public enum TutorialCondition
-  {
-    Any, // любое действие
-    Jump,
-    Rotate,
-    TiltRight,
-    TiltLeft
-  }
-
   [Serializable]
   public class TutorialStep
   {
@@ -34,7 +24,7 @@ namespace Configs
     public bool unlockWheel;
 
     public TutorialArrowTarget arrow = TutorialArrowTarget.None;
-    public TutorialPanelPreset panel = TutorialPanelPreset.Default;
+    public TutorialPanelPreset panel = TutorialPanelPreset.Center;
 
     public float timer = 0f; // 0 — переходим только по транзишену
 

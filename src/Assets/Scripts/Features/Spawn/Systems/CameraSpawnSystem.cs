@@ -8,7 +8,6 @@ using GlobalTags;
 using Scellecs.Morpeh;
 using Unity.Cinemachine;
 using UnityEngine;
-using SystemsGroups;
 
 namespace Features.Spawn.Systems
 {

@@ -10,7 +10,6 @@ using Features.Stats.Components;
 using GlobalTags;
 using Scellecs.Morpeh;
 using UnityEngine;
-using SystemsGroups;
 using Utils;
 using Random = UnityEngine.Random;
 

@@ -12,7 +12,6 @@ using Features.Spells.Components;
 using Features.Stats.Components;
 using GlobalTags;
 using Scellecs.Morpeh;
-using SystemsGroups;
 using UnityEngine;
 using Utils;
 

@@ -2,7 +2,6 @@ using Features.Saves;
 using Features.Scene.Views;
 using Features.Spawn.Requests;
 using Scellecs.Morpeh;
-using SystemsGroups;
 using UnityEngine;
 
 namespace Features.Spawn.Systems

@@ -1,0 +1,6 @@
+using Scellecs.Morpeh;
+
+namespace Features.CameraAnimation.Requests
+{
+    public struct StartingAnimationRequest : IComponent { }
+}

@@ -1,0 +1,6 @@
+using Scellecs.Morpeh;
+
+namespace GlobalTags
+{
+    public struct EnemyTag : IComponent { }
+}

@@ -1,0 +1,6 @@
+using Scellecs.Morpeh;
+
+namespace Features.Raycast.Events
+{
+    public struct ClickEvent : IComponent { }
+}

@@ -1,0 +1,6 @@
+using Scellecs.Morpeh;
+
+namespace Features.Spells.Components
+{
+    public struct SpawnSpellRequest : IComponent { }
+}
