@@ -57,7 +57,7 @@ namespace Tests
         {
             Game.Start("Lobby", saveJson: $"{{\"learningCompleted\":{learningCompleted.ToString().ToLower()}}}");
             Game.Hold("w");
-            Game.Frames(60);
+            for (var i = 0; i < 60 && !Game.Log.Contains("Fade -> "); i++) Game.Frames(1);
             Assert.Contains($"Fade -> {scene}", Game.Log);
             Assert.Equal("portal", Saves.Data.nextSpawnId);
         }

@@ -64,7 +64,7 @@ namespace Features.Enemies
                         break;
 
                     case EnemyState.PatrolMove:
-                        if (Vector3.Distance(currentPos, ai.PatrolTarget) <= 0.8f || !path.HasPath)
+                        if (Vector3.Distance(currentPos, ai.PatrolTarget) <= 0.8f || !path.HasPath || path.CurrentWaypointIndex >= path.WaypointsCount)
                         {
                             ai.IdleTimer = Random.Range(_settings.minIdleTime, _settings.maxIdleTime);
                             ai.State = EnemyState.PatrolIdle;

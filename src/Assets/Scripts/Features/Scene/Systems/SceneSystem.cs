@@ -32,6 +32,7 @@ namespace Features.Scene.Systems
             {
                 ref var request = ref _sceneTransitionStash.Get(entity);
 
+                Saves.Saves.EnsureInitialized();
                 Saves.Saves.Data.nextSpawnId = request.SpawnPointId;
 
                 TransitionManager.Instance().Transition(
