@@ -31,32 +31,6 @@ namespace UnityEngine.InputSystem
 
         public KeyControl spaceKey { get; }
         public KeyControl leftShiftKey { get; }
-        public KeyControl aKey => _byName["a"];
-        public KeyControl bKey => _byName["b"];
-        public KeyControl cKey => _byName["c"];
-        public KeyControl dKey => _byName["d"];
-        public KeyControl eKey => _byName["e"];
-        public KeyControl fKey => _byName["f"];
-        public KeyControl gKey => _byName["g"];
-        public KeyControl hKey => _byName["h"];
-        public KeyControl iKey => _byName["i"];
-        public KeyControl jKey => _byName["j"];
-        public KeyControl kKey => _byName["k"];
-        public KeyControl lKey => _byName["l"];
-        public KeyControl mKey => _byName["m"];
-        public KeyControl nKey => _byName["n"];
-        public KeyControl oKey => _byName["o"];
-        public KeyControl pKey => _byName["p"];
-        public KeyControl qKey => _byName["q"];
-        public KeyControl rKey => _byName["r"];
-        public KeyControl sKey => _byName["s"];
-        public KeyControl tKey => _byName["t"];
-        public KeyControl uKey => _byName["u"];
-        public KeyControl vKey => _byName["v"];
-        public KeyControl wKey => _byName["w"];
-        public KeyControl xKey => _byName["x"];
-        public KeyControl yKey => _byName["y"];
-        public KeyControl zKey => _byName["z"];
 
         // Host-facing: "w", "space", "shift" (or "leftShift"), any letter; case-insensitive. Null if unknown.
         public KeyControl FindKey(string name) =>

@@ -23,6 +23,7 @@ namespace Tests
         }
 
         private static StringWriter _log = new();
+        private static string _data;
 
         public static string DataPath => Application.persistentDataPath;
 
@@ -38,7 +39,8 @@ namespace Tests
             UnityEngine.InputSystem.InputSystem.ResetDevices();
             EngineLoop.QuitRequested = false;
             Time.timeScale = 1f;
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            if (_data != null) Directory.Delete(_data, true);
+            Application.persistentDataPath = _data = Directory.CreateTempSubdirectory().FullName;
             if (saveJson != null) File.WriteAllText(Path.Combine(DataPath, "saves.json"), saveJson);
             UnityEngine.Random.InitState(seed);
             System.Console.SetOut(_log = new StringWriter());
