@@ -65,8 +65,6 @@ namespace Scellecs.Morpeh
 
         public bool IsEmpty() => _slotById.Count == 0;
 
-        bool IStash.Has(Entity entity) => Has(entity);
-
         void IStash.RemoveEntityId(int id) => RemoveId(id);
 
         void IStash.CollectIds(List<int> into) => into.AddRange(_slotById.Keys);

@@ -15,10 +15,8 @@ namespace Scellecs.Morpeh
         private readonly HashSet<int> _alive = new HashSet<int>();
         private readonly Dictionary<Type, IStash> _stashes = new Dictionary<Type, IStash>();
         private readonly List<IStash> _stashList = new List<IStash>();
-        private readonly List<(int Order, long Added, SystemsGroup Group)> _groups =
-            new List<(int Order, long Added, SystemsGroup Group)>();
+        private readonly List<(int Order, SystemsGroup Group)> _groups = new List<(int Order, SystemsGroup Group)>();
         private int _lastId;
-        private long _groupsAdded;
 
         private World()
         {
@@ -60,8 +58,7 @@ namespace Scellecs.Morpeh
         /// <summary>Groups run by ascending order, then in the order they were added.</summary>
         public void AddSystemsGroup(int order, SystemsGroup group)
         {
-            _groups.Add((order, _groupsAdded++, group));
-            _groups.Sort((a, b) => a.Order != b.Order ? a.Order.CompareTo(b.Order) : a.Added.CompareTo(b.Added));
+            _groups.Insert(_groups.FindLastIndex(g => g.Order <= order) + 1, (order, group));
         }
 
         public void RemoveSystemsGroup(SystemsGroup group)
@@ -86,19 +83,9 @@ namespace Scellecs.Morpeh
         {
             foreach (var entry in _groups.ToArray())
             {
-                if (!IsAdded(entry.Group)) continue; // removed by an earlier group during this update
+                if (!_groups.Exists(g => ReferenceEquals(g.Group, entry.Group))) continue; // removed by an earlier group during this update
                 entry.Group.Run(deltaTime, fixedStep);
             }
-        }
-
-        private bool IsAdded(SystemsGroup group)
-        {
-            foreach (var entry in _groups)
-            {
-                if (ReferenceEquals(entry.Group, group)) return true;
-            }
-
-            return false;
         }
     }
 }

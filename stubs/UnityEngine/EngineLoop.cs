@@ -173,11 +173,10 @@ namespace UnityEngine
         {
             foreach (var coroutine in coroutines.ToArray())
             {
-                if (!coroutine.done && coroutine.owner && coroutine.owner.gameObject.activeInHierarchy
-                    && !(coroutine.routine.Current is WaitForSecondsRealtime wait && Time.realtimeSinceStartup < wait.until - 1e-5f))
+                var running = !coroutine.done && coroutine.owner && coroutine.owner.gameObject.activeInHierarchy;
+                if (running && !(coroutine.routine.Current is WaitForSecondsRealtime wait && Time.realtimeSinceStartup < wait.until - 1e-5f))
                     Step(coroutine);
-                if (coroutine.done || !coroutine.owner || !coroutine.owner.gameObject.activeInHierarchy)
-                    coroutines.Remove(coroutine);
+                if (!running || coroutine.done) coroutines.Remove(coroutine);
             }
         }
 

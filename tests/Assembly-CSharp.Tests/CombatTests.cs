@@ -29,7 +29,7 @@ namespace Tests
 
         private static Entity Player => Game.With<PlayerTag>().Single();
 
-        private static Entity[] Enemies => World.Default.Filter.With<EnemyAiComponent>().Build().ToArray();
+        private static Entity[] Enemies => Game.With<EnemyAiComponent>();
 
         private static Transform Body(Entity entity) => Game.Get<TransformComponent>(entity).Transform;
 
