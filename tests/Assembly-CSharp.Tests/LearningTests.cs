@@ -83,6 +83,7 @@ namespace Tests
             Assert.Single(Game.With<WheelSession>());
             Assert.Equal(5, Letters.Distinct().Count());
             Assert.All(Enumerable.Range(0, 5).Select(Word), w => Assert.True(w.Length == 5 && w.All(c => Letters.Contains(c.ToString()))));
+            Assert.Equal(Enumerable.Range(0, 5).Select(Word), Game.With<WheelWord>().Select(e => Game.Get<WheelWord>(e)).OrderBy(w => w.Index).Select(w => w.Word));
         }
 
         [Fact]

@@ -118,12 +118,6 @@ namespace Features.Wheel.Systems
                         break;
                 }
 
-                for (int j = 0; j < LettersCount; j++)
-                {
-                    var index = Random.Range(0, _chosenLetters.Count);
-                    word += _chosenLetters[index];
-                }
-                
                 var wordEntity = World.CreateEntity();
                 _wheelWordStash.Add(wordEntity, new WheelWord(i, word));
             }
