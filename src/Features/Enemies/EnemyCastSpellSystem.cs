@@ -29,7 +29,7 @@ namespace Features.Enemies
 
         public void OnAwake()
         {
-            // #new comment: silenced enemies cannot cast any spells, so filtering out silenced enemies
+            // silenced enemies cannot cast any spells, so filtering out silenced enemies
             _filter = World.Filter
                 .With<EnemyTag>()
                 .With<EnemyAiComponent>()

@@ -18,13 +18,13 @@ namespace Features.Health.Systems
         private Stash<HealthComponent> _healthStash;
         private Stash<StatsComponent> _statsStash;
         private Stash<DeadTag> _deadStash;
-        private Stash<TransformComponent> _transformStash;      // #new comment: нужен для имён целей в логе
-        private Stash<DamageFlashComponent> _flashStash;        // #new comment: запуск/сброс мигания
-        private Stash<EnemyTag> _enemyTagStash;                 // #new comment: мигание только у врагов
+        private Stash<TransformComponent> _transformStash;      // нужен для имён целей в логе
+        private Stash<DamageFlashComponent> _flashStash;        // запуск/сброс мигания
+        private Stash<EnemyTag> _enemyTagStash;                 // мигание только у врагов
 
-        private readonly EnemySettingsSo _enemySettings;        // #new comment: длительность мигания
+        private readonly EnemySettingsSo _enemySettings;        // длительность мигания
 
-        // #new comment: конструктор с внедрением настроек
+        // конструктор с внедрением настроек
         public ApplyDamageSystem(EnemySettingsSo enemySettings)
         {
             _enemySettings = enemySettings;
@@ -75,14 +75,14 @@ namespace Features.Health.Systems
                 damage = Mathf.Max(0f, damage - armor);
                 health.Current = Mathf.Max(0f, health.Current - damage);
 
-                // #new comment: отладочный лог для трекинга урона (кинул — снял — вычел — осталось)
+                // отладочный лог для трекинга урона (кинул — снял — вычел — осталось)
                 Debug.Log($"[Damage] {NameOf(damageRequest.Source)} -> {NameOf(target)} | " +
                           $"base={damageRequest.Amount:F1}, crit={(isCrit ? $"x{damageRequest.CritMultiplier:F1}" : "no")}, " +
                           $"armor={armor:F1}, pen={damageRequest.ArmorPenetration:F1}, final={damage:F1} | " +
                           $"HP {health.Current:F1}/{maxHp:F1}" +
                           (health.Current <= 0f ? " -> DEAD" : ""));
 
-                // #new comment: белое мигание врагов при любом уроне
+                // белое мигание врагов при любом уроне
                 if (_enemyTagStash.Has(target))
                 {
                     if (_flashStash.Has(target))
