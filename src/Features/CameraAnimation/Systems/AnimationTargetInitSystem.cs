@@ -42,8 +42,8 @@ namespace Features.CameraAnimation.Systems
             idle.Amplitude = _settings.idleAmplitude;
             idle.Duration = _settings.idleDuration;
             
-            var spatialBackgroundEntity = World.CreateEntity();
-            World.GetStash<Play2DAudioRequest>().Add(spatialBackgroundEntity, new Play2DAudioRequest
+            var backgroundMusicEntity = World.CreateEntity();
+            World.GetStash<Play2DAudioRequest>().Add(backgroundMusicEntity, new Play2DAudioRequest
             {
                 Type = AudioType.Background,
                 Volume = 1,

@@ -11,11 +11,11 @@ namespace Features.Charm.Systems
 
         private Stash<SummonCharmComponent> _summonCharmStash;
         
-        private readonly Transform _particlePullParent;
+        private readonly Transform _particlePoolParent;
         
-        public SummonCharmSystem(Transform particlePullParent)
+        public SummonCharmSystem(Transform particlePoolParent)
         {
-            _particlePullParent = particlePullParent;
+            _particlePoolParent = particlePoolParent;
         }
 
         public void OnAwake()
@@ -32,7 +32,7 @@ namespace Features.Charm.Systems
 
                 int spellType = (int)summonCharmComponent.SpellType;
 
-                Transform particle = _particlePullParent.GetChild(spellType);
+                Transform particle = _particlePoolParent.GetChild(spellType);
 
                 Vector3 plantPos = new Vector3(summonCharmComponent.Position.x, 3f, summonCharmComponent.Position.z);
                 

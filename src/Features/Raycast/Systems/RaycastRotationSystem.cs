@@ -24,9 +24,9 @@ namespace Features.Raycast.Systems
         private Stash<TransformComponent> _transformStash;
         private readonly WorldSettingsSo _worldSettingsSo;
 
-        public RaycastRotationSystem(WorldSettingsSo WorldSettingsSo)
+        public RaycastRotationSystem(WorldSettingsSo worldSettingsSo)
         {
-            _worldSettingsSo = WorldSettingsSo;
+            _worldSettingsSo = worldSettingsSo;
         }
 
         public void OnAwake()

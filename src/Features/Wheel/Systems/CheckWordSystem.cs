@@ -14,7 +14,7 @@ namespace Features.Wheel.Systems
 
         private Stash<WheelSession> _sessionStash;
         private Stash<WheelWord> _wordStash;
-        private Stash<KeyPickedEvent> _keyPickedEvent;
+        private Stash<KeyPickedEvent> _keyPickedStash;
         private Stash<WordCompletedEvent> _wordCompletedStash;
         private Stash<WordFailedEvent> _wordFailedStash;
 
@@ -36,7 +36,7 @@ namespace Features.Wheel.Systems
 
             _sessionStash = World.GetStash<WheelSession>();
             _wordStash =  World.GetStash<WheelWord>();
-            _keyPickedEvent = World.GetStash<KeyPickedEvent>();
+            _keyPickedStash = World.GetStash<KeyPickedEvent>();
             _wordCompletedStash = World.GetStash<WordCompletedEvent>();
             _wordFailedStash = World.GetStash<WordFailedEvent>();
         }
@@ -52,7 +52,7 @@ namespace Features.Wheel.Systems
                     _wheelView.DisableCanvas();
 
                     _wordFailedStash.Add(entity);
-                    _keyPickedEvent.Remove(entity);
+                    _keyPickedStash.Remove(entity);
                     
                     return; 
                 }
@@ -68,7 +68,7 @@ namespace Features.Wheel.Systems
 
                 if (_sessionStash.IsEmpty() == false)
                 {
-                    _keyPickedEvent.Remove(entity);
+                    _keyPickedStash.Remove(entity);
                 }
             }
         }

@@ -34,14 +34,14 @@ namespace Features.Wheel.Systems
         {
             foreach (var entity in _filter)
             {
-                ref var currentSession = ref _wheelSessionStash.Get(entity).SelectedSlotIndex;
+                ref var currentSlotIndex = ref _wheelSessionStash.Get(entity).SelectedSlotIndex;
                 
-                if (_lastSlotIndex != currentSession)
+                if (_lastSlotIndex != currentSlotIndex)
                 {
                     if (_lastSlotIndex >= 0)
                         _wheelView.DisableLetter(_lastSlotIndex);
                     
-                    _lastSlotIndex = currentSession;
+                    _lastSlotIndex = currentSlotIndex;
                     
                     if (_lastSlotIndex >= 0) 
                         _wheelView.EnableLetter(_lastSlotIndex);

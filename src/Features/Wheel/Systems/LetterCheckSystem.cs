@@ -44,15 +44,15 @@ namespace Features.Wheel.Systems
                 ref var session = ref _wheelSessionStash.Get(entity);
 
                 var lastIndex = session.SelectedSlotIndex;
-                var celloLetterIndex = session.ChosenLetters.Count - 1;
+                var chosenLetterIndex = session.ChosenLetters.Count - 1;
 
                 foreach (var wordEntity in _wordFilter)
                 {
                     ref var wordComponent = ref _wheelWordStash.Get(wordEntity);
                     
-                    if (wordComponent.Word[celloLetterIndex] == session.SelectedLetters[lastIndex])
+                    if (wordComponent.Word[chosenLetterIndex] == session.SelectedLetters[lastIndex])
                     {
-                        _wheelView.ColorLetter(wordComponent.Index, celloLetterIndex);
+                        _wheelView.ColorLetter(wordComponent.Index, chosenLetterIndex);
                     }
                     else
                     {
