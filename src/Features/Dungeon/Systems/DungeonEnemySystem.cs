@@ -52,7 +52,7 @@ namespace Features.Dungeon.Systems
 
                 int enemyCount = tile.OccupiedCells!=null && tile.OccupiedCells.Count>0
                     ? tile.OccupiedCells.Count * _settings.enemiesPerCell
-                    : 1 * _settings.enemiesPerCell;
+                    : _settings.enemiesPerCell;
 
                 Vector2 roomFootprint = GetRoomDimensions(tile.Type);
                 float maxX = Mathf.Max(1f, roomFootprint.x * 0.5f - _settings.enemyWallPadding);

@@ -95,7 +95,7 @@ namespace Features.Raycast.Systems
                 case ButtonTypes.Continue:
                     var continueEntity = World.CreateEntity();
                     ref var continueRequest = ref _sceneStash.Add(continueEntity);
-                    continueRequest.SceneName = "DungeonTest";
+                    continueRequest.SceneName = _worldSettings.dungeonSceneName;
                     continueRequest.TransitionType = TransitionType.CircleWipe;
                     break;
                 

@@ -21,7 +21,7 @@ namespace Features.Wheel.Systems
         private Stash<SpawnSpellComponent> _spawnSpellComponentStash;
         private Stash<WheelSilenceComponent> _wheelSilenceStash;
 
-        private Configs.WorldSettingsSo _worldSettings;
+        private WorldSettingsSo _worldSettings;
         
         public PrepareSpellSystem(WorldSettingsSo worldSettings)
         {
