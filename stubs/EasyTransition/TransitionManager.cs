@@ -1,10 +1,9 @@
 // Stand-in for the EasyTransition package: TransitionManager, written from its callers in src/.
 using System.Collections;
-using EasyTransition;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-namespace Plugins.EasyTransitions.Scripts
+namespace EasyTransition
 {
     /// <summary>Plays no animation: logs the transition and loads the scene after the delay.</summary>
     public class TransitionManager : MonoBehaviour

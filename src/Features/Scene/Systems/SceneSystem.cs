@@ -1,7 +1,7 @@
 using Configs;
 using Features.Scene.Requests;
 using Features.Saves;
-using Plugins.EasyTransitions.Scripts;
+using EasyTransition;
 using Scellecs.Morpeh;
 using UnityEngine;
 
