@@ -44,6 +44,17 @@ namespace Tests
         }
 
         [Fact]
+        public void The_start_animation_turns_back_to_the_initial_view()
+        {
+            Game.Start("MainMenuEdited");
+            Game.Mouse(40f, 0f);
+            Game.Frames(1);
+            Game.Click("left");
+            Game.Frames(40);
+            Assert.Equal(Vector3.zero.ToString(), Game.Find("ViewTarget").transform.eulerAngles.ToString());
+        }
+
+        [Fact]
         public void Exit_quits()
         {
             Game.Start("MainMenuEdited");

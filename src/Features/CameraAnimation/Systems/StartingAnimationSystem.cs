@@ -65,17 +65,12 @@ namespace Features.CameraAnimation.Systems
                         _idleStash.Remove(targetEnt);
                     }
 
-                    Quaternion initialRot = Quaternion.identity;
+                    var transf = _transformStash.Get(targetEnt).Transform;
+                    Quaternion initialRot = transf.rotation;
                     if (_lookStash.Has(targetEnt))
                     {
                         initialRot = _lookStash.Get(targetEnt).InitialRotation;
                         _lookStash.Remove(targetEnt);
-                    }
-
-                    var transf = _transformStash.Get(targetEnt).Transform;
-                    if (initialRot == Quaternion.identity)
-                    {
-                        initialRot = transf.rotation;
                     }
 
                     var forward = initialRot * Vector3.forward;
